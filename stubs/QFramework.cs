@@ -8,9 +8,9 @@ namespace QFramework
     public interface ICommand : IController { void Execute(); }
     public static class ControllerExtensions
     {
-        private static readonly Dictionary<Type, object> models = new();
+        private static readonly Dictionary<Type,object> models=new();
         /// <summary>Hands out one shared instance of each model type, made when first asked for.</summary>
-        public static T GetModel<T>(this IController self) where T : new() => (T)(models.TryGetValue(typeof(T), out var m) ? m : models[typeof(T)] = new T());
-        public static void SendCommand(this IController self, ICommand command) => command.Execute();
+        public static T GetModel<T>(this IController self)where T:new()=>(T)(models.TryGetValue(typeof(T),out var m)?m:models[typeof(T)]=new T());
+        public static void SendCommand(this IController self,ICommand command)=>command.Execute();
     }
 }
