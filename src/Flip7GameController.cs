@@ -14,7 +14,7 @@ namespace DorlaRia.Games.Flip7
     {
         private ArcadeModel model;
         private Transform canvas;
-        private long deadline; private long serverClockOffset;
+        private long deadline; private long serverClockOffset; private JObject clockRoom;
 
         public static void Mount()
         {
@@ -42,8 +42,8 @@ namespace DorlaRia.Games.Flip7
             JObject room=model.Room,g=room?["game"] as JObject; if(g==null||canvas==null)return;
             var ps=(JArray)g["players"];uint uid=this.GetModel<DorlaRia.Http.HttpModel>().UserId,turn=(uint)g["turnUserId"];
             // The offset is taken when the room update is rendered, so any delay in delivering it
-            // is folded into the countdown.
-            string phase=(string)g["phase"],pending=(string)g["pending"];deadline=(long)g["deadline"];serverClockOffset=(long)room["serverTime"]-DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            // is folded into the countdown; re-renders of the same room keep it.
+            string phase=(string)g["phase"],pending=(string)g["pending"];deadline=(long)g["deadline"];if(room!=clockRoom){clockRoom=room;serverClockOffset=(long)room["serverTime"]-DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();}
             Get<Text>("Title").text=$"七色冒险  /  FLIP 7     第 {g["round"]} 轮";
             Get<Text>("Deck").text=$"牌堆 {g["deckCount"]}    弃牌 {g["discardCount"]}";
             string who=ps.FirstOrDefault(p=>(uint)p["userId"]==turn)?["nickname"]?.ToString();
