@@ -40,7 +40,7 @@ namespace DorlaRia.Games.Flip7
         private void Render()
         {
             JObject room=model.Room,g=room?["game"] as JObject; if(g==null||canvas==null)return;
-            var ps=(JArray)g["players"];uint uid=this.GetModel<DorlaRia.Http.HttpModel>().UserId,turn=(uint)g["turnUserId"];
+            var ps=(JArray)g["players"];uint uid=this.GetModel<HttpModel>().UserId,turn=(uint)g["turnUserId"];
             // The offset is taken when the room update is rendered, so any delay in delivering it
             // is folded into the countdown; re-renders of the same room keep it.
             string phase=(string)g["phase"],pending=(string)g["pending"];deadline=(long)g["deadline"];if(room!=clockRoom){clockRoom=room;serverClockOffset=(long)room["serverTime"]-DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();}
